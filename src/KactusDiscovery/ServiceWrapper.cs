@@ -1,0 +1,27 @@
+using System;
+using System.ServiceModel;
+
+namespace KactusDiscovery
+{
+    // Abre un canal del contrato T hacia el servidor de aplicaciones:
+    // net.tcp://{valueA}:{valueB}/{nombre del contrato sin la I inicial}
+    public class ServiceWrapper<T>
+    {
+        private T channel;
+
+        public ServiceWrapper(string valueA, string valueB)
+        {
+            string nombre = typeof(T).Name;
+            if (nombre.StartsWith("I"))
+                nombre = nombre.Substring(1);
+            EndpointAddress direccion = new EndpointAddress(String.Format("net.tcp://{0}:{1}/{2}", valueA, valueB, nombre));
+            ChannelFactory<T> fabrica = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None), direccion);
+            channel = fabrica.CreateChannel();
+        }
+
+        public T Channel
+        {
+            get { return channel; }
+        }
+    }
+}
