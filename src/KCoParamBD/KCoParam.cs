@@ -74,12 +74,10 @@ namespace KCoParamBD
                 if (p_data == null) return DBNull.Value;
                 return p_data;
             }
-            catch (TimeoutException)
+            catch (TimeoutException err)
             {
                 InicializaServer();
-                object p_data = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (p_data == null) return DBNull.Value;
-                return p_data;
+                throw new COMException(err.GetType().FullName + Message);
             }
             catch (Exception err)
             {
@@ -297,14 +295,14 @@ namespace KCoParamBD
            {
                 p_data_out = 0;
                 p_txtError = e.Message;
-                return 0;
+                return 1;
             }
             
             catch (TimeoutException e)
             {
                 p_data_out = 0;
                 p_txtError = e.Message; 
-                return 0;
+                return 1;
             }
             catch (Exception e)
             {
@@ -532,16 +530,10 @@ namespace KCoParamBD
                 return valor;
 
             }
-            catch (TimeoutException)
+            catch (TimeoutException err)
             {
                 InicializaServer();
-                object[] datos = (object[])pDataIN;
-                object[] z;
-                int valor=com.EjecutarSQL(datos, out z, out pStError);
-
-                pDataOUT = z;
-                return valor;
-               
+                throw new COMException(err.GetType().FullName + "  " + Message);
             }
             catch (Exception err)
             {

@@ -15,7 +15,7 @@ namespace KactusDiscovery
             if (nombre.StartsWith("I"))
                 nombre = nombre.Substring(1);
             EndpointAddress direccion = new EndpointAddress(String.Format("net.tcp://{0}:{1}/{2}", valueA, valueB, nombre));
-            ChannelFactory<T> fabrica = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None), direccion);
+            ChannelFactory<T> fabrica = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.Transport), direccion);
             channel = fabrica.CreateChannel();
         }
 

@@ -27,7 +27,7 @@ namespace KCoParamServer
         {
             proveedores = nombres;
             ServiceHost host = new ServiceHost(typeof(Servidor));
-            host.AddServiceEndpoint(typeof(IKCoParamWCF), new NetTcpBinding(SecurityMode.None), "net.tcp://localhost:" + puerto + "/KCoParamWCF");
+            host.AddServiceEndpoint(typeof(IKCoParamWCF), new NetTcpBinding(SecurityMode.Transport), "net.tcp://localhost:" + puerto + "/KCoParamWCF");
             host.Open();
             return host;
         }

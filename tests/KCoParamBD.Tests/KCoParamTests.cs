@@ -2,9 +2,11 @@ using System;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Runtime.InteropServices;
 using System.ServiceModel;
 using System.Text;
+using System.Threading;
 using KCoParamBD;
 using KCoParamServer;
 using Xunit;
@@ -53,6 +55,35 @@ namespace KCoParamBD.Tests
             host = Servidor.Abrir(puerto, Proveedores);
         }
 
+        // El servidor recibe la llamada y la atiende despues del plazo del canal: la llamada falla y no se reenvia.
+        string ConRespuestaTardia(Action llamada)
+        {
+            FieldInfo canal = typeof(KCoParam).GetField("com", BindingFlags.NonPublic | BindingFlags.Instance);
+            ((IContextChannel)canal.GetValue(kcoparam)).OperationTimeout = TimeSpan.FromSeconds(1);
+            TextWriter anterior = Console.Out;
+            ConsolaLenta consola = new ConsolaLenta();
+            Console.SetOut(consola);
+            try
+            {
+                Assert.Throws<COMException>(llamada);
+            }
+            finally
+            {
+                Console.SetOut(anterior);
+            }
+            return consola.ToString();
+        }
+
+        class ConsolaLenta : StringWriter
+        {
+            public override void WriteLine(string valor)
+            {
+                base.WriteLine(valor);
+                if (!valor.StartsWith("ProgramLogin"))
+                    Thread.Sleep(2000);
+            }
+        }
+
         [Fact]
         public void ProgramLogin_DevuelveCeroConUsuarioYUnoSinEl()
         {
@@ -62,6 +93,8 @@ namespace KCoParamBD.Tests
             Assert.Equal(new object[] { "admin", "clave" }, (object[])salida);
             Assert.Equal(1, Conectar("", out salida, out error));
             Assert.Equal("Falta el usuario", error);
+            ReiniciarServidor();
+            Assert.Equal(1, Conectar("admin", out salida, out error));
         }
 
         [Fact]
@@ -93,6 +126,8 @@ namespace KCoParamBD.Tests
             Assert.Equal("", error);
             Assert.Equal(1, kcoparam.EjecutarSQL(new object[] { "" }, out salida, out error));
             Assert.Equal("Falta el texto SQL", error);
+            string consola = ConRespuestaTardia(() => kcoparam.EjecutarSQL(new object[] { "update t" }, out salida, out error));
+            Assert.Equal("EjecutarSQL update t" + Environment.NewLine + "ProgramLogin admin|clave" + Environment.NewLine, consola);
         }
 
         [Fact]
@@ -148,6 +183,8 @@ namespace KCoParamBD.Tests
             Assert.Equal(DBNull.Value, kcoparam.AS_ApplyUpdates("Clientes", new byte[] { 1, 2, 3 }, -1, out errores, ref propietario));
             Assert.Equal(0, errores);
             Assert.Equal(3, propietario);
+            string consola = ConRespuestaTardia(() => kcoparam.AS_ApplyUpdates("Clientes", new byte[] { 1 }, -1, out errores, ref propietario));
+            Assert.Equal("AS_ApplyUpdates Clientes|1 bytes|-1|3" + Environment.NewLine + "ProgramLogin admin|clave" + Environment.NewLine, consola);
         }
 
         [Fact]
@@ -170,6 +207,8 @@ namespace KCoParamBD.Tests
             ReiniciarServidor();
             object salida;
             string error;
+            // En Mono la sesion perdida llega como TimeoutException: EjecutarSQL falla sin reenviarse y abre la sesion nueva.
+            Assert.Throws<COMException>(() => kcoparam.EjecutarSQL(new object[] { "select 1" }, out salida, out error));
             Assert.Equal(0, kcoparam.EjecutarSQL(new object[] { "select 1" }, out salida, out error));
             Assert.Equal(new object[] { "select 1" }, (object[])salida);
             ReiniciarServidor();
