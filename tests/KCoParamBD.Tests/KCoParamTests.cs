@@ -55,23 +55,28 @@ namespace KCoParamBD.Tests
             host = Servidor.Abrir(puerto, Proveedores);
         }
 
-        // El servidor recibe la llamada y la atiende despues del plazo del canal: la llamada falla y no se reenvia.
-        string ConRespuestaTardia(Action llamada)
+        // Devuelve lo que el servidor sustituto imprimio en la consola durante las llamadas.
+        static string Capturar(StringWriter consola, Action llamadas)
         {
-            FieldInfo canal = typeof(KCoParam).GetField("com", BindingFlags.NonPublic | BindingFlags.Instance);
-            ((IContextChannel)canal.GetValue(kcoparam)).OperationTimeout = TimeSpan.FromSeconds(1);
             TextWriter anterior = Console.Out;
-            ConsolaLenta consola = new ConsolaLenta();
             Console.SetOut(consola);
             try
             {
-                Assert.Throws<COMException>(llamada);
+                llamadas();
             }
             finally
             {
                 Console.SetOut(anterior);
             }
             return consola.ToString();
+        }
+
+        // El servidor recibe la llamada y la atiende despues del plazo del canal: la llamada falla y no se reenvia.
+        string ConRespuestaTardia(Action llamada)
+        {
+            FieldInfo canal = typeof(KCoParam).GetField("com", BindingFlags.NonPublic | BindingFlags.Instance);
+            ((IContextChannel)canal.GetValue(kcoparam)).OperationTimeout = TimeSpan.FromSeconds(1);
+            return Capturar(new ConsolaLenta(), () => Assert.Throws<COMException>(llamada));
         }
 
         class ConsolaLenta : StringWriter
@@ -143,21 +148,14 @@ namespace KCoParamBD.Tests
         public void GenerarRMTActualizarSalidasYAsignaEmpresa_LleganAlServidor()
         {
             Conectar();
-            TextWriter anterior = Console.Out;
-            StringWriter consola = new StringWriter();
-            Console.SetOut(consola);
-            try
+            string consola = Capturar(new StringWriter(), () =>
             {
                 Assert.Equal(3, kcoparam.GenerarRMT(new object[] { "a", "b", "c" }));
                 kcoparam.ActualizarSalidas("NM001");
                 kcoparam.AsignaEmpresa(new object[] { "E01" });
-            }
-            finally
-            {
-                Console.SetOut(anterior);
-            }
+            });
             Assert.Equal(new[] { "GenerarRMT a|b|c", "ActualizarSalidas NM001", "AsignaEmpresa E01", "" },
-                consola.ToString().Split(new[] { Environment.NewLine }, StringSplitOptions.None));
+                consola.Split(new[] { Environment.NewLine }, StringSplitOptions.None));
         }
 
         [Fact]
