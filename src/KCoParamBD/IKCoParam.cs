@@ -11,7 +11,7 @@ namespace KCoParamBD
     [Guid("21378AA8-2C57-48B2-9FDA-E600A86F0040")]
     public interface IKCoParam 
     {
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string pStServidor, string pStPuerto);
         int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);
         int Generic(object pDataIN, out object pDataOUT);
 

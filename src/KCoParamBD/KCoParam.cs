@@ -30,7 +30,7 @@ namespace KCoParamBD
 
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_servidor, g_puerto);
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
                 throw new COMException(g_Txterror);
         }
@@ -460,11 +460,11 @@ namespace KCoParamBD
         }
 
 
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string pStServidor, string pStPuerto)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
-            com = new KactusDiscovery.ServiceWrapper<KCoParamBD.ServiceReference.IKCoParamWCF>(valueA, valueB).Channel;
+            g_servidor = pStServidor;
+            g_puerto = pStPuerto;
+            com = new KactusDiscovery.ServiceWrapper<KCoParamBD.ServiceReference.IKCoParamWCF>(pStServidor, pStPuerto).Channel;
         }
 
         private void OnChannelFaulted(object sender, EventArgs e)
@@ -500,8 +500,8 @@ namespace KCoParamBD
 
         }
 
-        string g_valueA;
-        string g_valueB;
+        string g_servidor;
+        string g_puerto;
 
 
         public int EjecutarSQL(object pDataIN, out object pDataOUT, out string pStError)
