@@ -280,9 +280,8 @@ namespace KCoParamBD
             try
             {
                 g_data_in = p_data_in;
-                object[] x = (object[])p_data_in;
                 object[] p_data;
-                int p_nReturn = com.ProgramLogin(x, out p_data, out p_txtError);
+                int p_nReturn = com.ProgramLogin((object[])p_data_in, out p_data, out p_txtError);
                 p_data_out = p_data;
                 return p_nReturn;
             }
@@ -406,9 +405,8 @@ namespace KCoParamBD
         {
             try
             {
-                object[] pDataIN = (object[])pArrPrograma;
                 object[] x;
-                com.BuscarPathProgramaArreglo(pDataIN, pStParams, pStTipUsua, pStCodUsua, out x);
+                com.BuscarPathProgramaArreglo((object[])pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out x);
                 pDataOUT = x;
             }
             catch (FaultException err)
@@ -436,8 +434,7 @@ namespace KCoParamBD
             try
             {
                 object[] datos = (object[])pDataIN;
-                int x = com.GenerarRMT(datos);
-                return x;
+                return com.GenerarRMT(datos);
             }
             catch (FaultException err)
             {
