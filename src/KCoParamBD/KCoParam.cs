@@ -91,19 +91,19 @@ namespace KCoParamBD
                 CommandText = "";
             if (Params is DBNull)
                 Params = "";
-            object[] x;
+            object[] pArrParams;
             if (Params is object[] && !(Params is DBNull))
-                x = (object[])Params;
+                pArrParams = (object[])Params;
             else
             {
-                x = new object[1];
-                x[0] = Params;
+                pArrParams = new object[1];
+                pArrParams[0] = Params;
             }
             try
             {
 
 
-                object p_data = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref x, ref OwnerData);
+                object p_data = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref pArrParams, ref OwnerData);
                 Params = "";
                 return p_data;
             }
@@ -114,14 +114,14 @@ namespace KCoParamBD
             catch (CommunicationException)
             {
                 InicializaServer();
-                object p_data = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref x, ref OwnerData);
+                object p_data = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref pArrParams, ref OwnerData);
                 Params = "";
                 return p_data;
             }
             catch (TimeoutException)
             {
                 InicializaServer();
-                object p_data = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref x, ref OwnerData);
+                object p_data = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref pArrParams, ref OwnerData);
                 Params = "";
                 return p_data;
             }
@@ -134,17 +134,17 @@ namespace KCoParamBD
 
         public object AS_DataRequest(string ProviderName, object Data)
         {
-            object[] x;
+            object[] pArrData;
             if (!(Data is DBNull))
-                x = (object[])Data;
+                pArrData = (object[])Data;
             else
             {
-                x = new object[1];
-                x[0] = "";
+                pArrData = new object[1];
+                pArrData[0] = "";
             }
             try
             {
-                return com.AS_DataRequest(ProviderName, x);
+                return com.AS_DataRequest(ProviderName, pArrData);
 
             }
             catch (FaultException err)
@@ -154,7 +154,7 @@ namespace KCoParamBD
             catch (CommunicationException)
             {
                 InicializaServer();
-                return com.AS_DataRequest(ProviderName, x);
+                return com.AS_DataRequest(ProviderName, pArrData);
             }
 
             catch (TimeoutException err)
@@ -405,9 +405,9 @@ namespace KCoParamBD
         {
             try
             {
-                object[] x;
-                com.BuscarPathProgramaArreglo((object[])pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out x);
-                pDataOUT = x;
+                object[] pArrDataOUT;
+                com.BuscarPathProgramaArreglo((object[])pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out pArrDataOUT);
+                pDataOUT = pArrDataOUT;
             }
             catch (FaultException err)
             {
@@ -508,9 +508,9 @@ namespace KCoParamBD
             try
             {
                 object[] datos = (object[])pDataIN;
-                object[] x;
-                int valor = com.EjecutarSQL(datos, out x, out pStError);
-                pDataOUT = x;
+                object[] pArrDataOUT;
+                int valor = com.EjecutarSQL(datos, out pArrDataOUT, out pStError);
+                pDataOUT = pArrDataOUT;
                 return valor;
             }
             catch (FaultException err)
@@ -521,9 +521,9 @@ namespace KCoParamBD
             {
                 InicializaServer();
                 object[] datos = (object[])pDataIN;
-                object[] y;
-                int valor = com.EjecutarSQL(datos, out y, out pStError);
-                pDataOUT = y;
+                object[] pArrDataOUT;
+                int valor = com.EjecutarSQL(datos, out pArrDataOUT, out pStError);
+                pDataOUT = pArrDataOUT;
                 return valor;
 
             }
